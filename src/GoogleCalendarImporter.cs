@@ -56,12 +56,10 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                         // requested from 9:00 gives 9:00 to 10:00.
                         activity.StartTime = from > e.StartTime ? from : e.StartTime;
                         activity.EndTime = to < e.EndTime ? to : e.EndTime;
-                    }
 
-                    // This runs after the all-day branch, so the activity always ends up with
-                    // IsActive set to true.
-                    if (activity is ICanSetIsActive)
-                        ((ICanSetIsActive)activity).SetIsActive(true);
+                        if (activity is ICanSetIsActive)
+                            ((ICanSetIsActive)activity).SetIsActive(true);
+                    }
 
                     return activity;
                 });
