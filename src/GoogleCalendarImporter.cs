@@ -21,7 +21,7 @@ namespace ClientPlugins.Timelines.GoogleCalendar
             // Blocks on the asynchronous service call; a failure surfaces as an AggregateException
             // wrapping the real error.
             var events = _googleCalendarService.GetEvents(timelineKey, from, to).Result;
-            var activities = events.SelectMany(cg =>
+            return events.SelectMany(cg =>
             {
                 // One group per calendar, shared by all of that calendar's activities.
                 var group = createGroup();
@@ -64,8 +64,6 @@ namespace ClientPlugins.Timelines.GoogleCalendar
                     return activity;
                 });
             }).ToArray();
-
-            return activities;
         }
     }
 }
