@@ -1,4 +1,3 @@
-using ClientPlugins.Timelines.GoogleCalendar;
 using Finkit.ManicTime.Client.Views.DayView;
 using Finkit.ManicTime.Plugins;
 using Finkit.ManicTime.Plugins.Activities;

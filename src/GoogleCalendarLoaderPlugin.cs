@@ -1,4 +1,3 @@
-using ClientPlugins.Timelines.GoogleCalendar;
 using ClientPlugins.Timelines.GoogleCalendar.Wizard;
 using Embedded;
 using Finkit.ManicTime.Client.ActivityTimelines;
